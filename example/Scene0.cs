@@ -69,18 +69,14 @@ public static class Scene0
     }
 
     /// <summary>
-    /// Child 0 its sprite, child 1 the item link, child 2 the laser, then its health bar.
+    /// Child 0 its sprite, child 1 the item link, child 2 the laser, child 3 its health bar.
     /// </summary>
     static GameObject Player()
     {
-        GameObject player = Engine.Prefab("Player");
-        player.layer = PlayerLayer;
+        GameObject player = Character("Player", PlayerLayer);
         PlayerControls controls = player.AddComponent<PlayerControls>();
-        controls._myRigidBody = Body(player);
-        Box(player, 0.8f, 1.8f);
-        GameObject look = Child(player, "Sprite");
-        look.AddComponent<SpriteRenderer>();
-        controls._MyAnimator = look.AddComponent<Animator>();
+        controls._myRigidBody = player.GetComponent<Rigidbody2D>();
+        controls._MyAnimator = player.GetComponentInChildren<Animator>();
         controls._itemLink = Child(player, "Item Link", 0.6f, 1);
         controls.laserLineRenderer = Child(player, "Laser").AddComponent<LineRenderer>();
         controls.laserLineRenderer.enabled = false;
@@ -94,17 +90,29 @@ public static class Scene0
 
     static GameObject Zombi()
     {
-        GameObject zombi = Engine.Prefab("Zombi");
-        zombi.layer = ZombiLayer;
+        GameObject zombi = Character("Zombi", ZombiLayer);
         ZombiControls controls = zombi.AddComponent<ZombiControls>();
-        controls._myRigidBody = Body(zombi);
-        Box(zombi, 0.8f, 1.8f);
-        GameObject look = Child(zombi, "Sprite");
-        controls._myAnimatedSprite = look.AddComponent<SpriteRenderer>();
-        controls._myAnimator = look.AddComponent<Animator>();
+        controls._myRigidBody = zombi.GetComponent<Rigidbody2D>();
+        controls._myAnimatedSprite = zombi.GetComponentInChildren<SpriteRenderer>();
+        controls._myAnimator = zombi.GetComponentInChildren<Animator>();
         controls._healthBar = HealthBar(zombi, 2.2f);
         controls._maxHealth = 100;
         return zombi;
+    }
+
+    /// <summary>
+    /// A prefab with a body, a solid box and child 0 its sprite, with an animator.
+    /// </summary>
+    static GameObject Character(string name, int layer)
+    {
+        GameObject character = Engine.Prefab(name);
+        character.layer = layer;
+        Body(character);
+        Box(character, 0.8f, 1.8f);
+        GameObject look = Child(character, "Sprite");
+        look.AddComponent<SpriteRenderer>();
+        look.AddComponent<Animator>();
+        return character;
     }
 
     /// <summary>

@@ -315,8 +315,6 @@ namespace UnityEngine
     {
         // Holds the angles about each axis; the scripts only turn about Y.
         public Vector3 eulerAngles;
-
-        public static Quaternion identity => default;
     }
 
     public struct Vector2
@@ -338,15 +336,11 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => a * d;
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-
-        public override string ToString() => "(" + x + ", " + y + ")";
     }
 
     public struct Vector3
@@ -377,7 +371,6 @@ namespace UnityEngine
 
         public override bool Equals(object o) => o is Vector3 v && this == v;
         public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode();
-        public override string ToString() => "(" + x + ", " + y + ", " + z + ")";
 
         /// <summary>
         /// Moves at most maxDistanceDelta towards the target and never past it.
@@ -484,18 +477,14 @@ namespace UnityEngine
     {
     }
 
-    public class Renderer : Behaviour
-    {
-    }
-
-    public class SpriteRenderer : Renderer
+    public class SpriteRenderer : Behaviour
     {
         public Sprite sprite;
         public Color color = new Color(1, 1, 1);
         public bool flipX;
     }
 
-    public class LineRenderer : Renderer
+    public class LineRenderer : Behaviour
     {
         public Color startColor, endColor;
         Vector3[] positions = new Vector3[2];

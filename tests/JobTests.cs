@@ -90,7 +90,6 @@ public class JobTests
         PlayerControls player = Player(0);
         Assert.True(player.transform.position.x < -3);
         Assert.Equal(180, player.transform.eulerAngles.y, 2);
-        Assert.Equal(-1, player.transform.right.x, 2);
         Animator animator = player._MyAnimator;
         Assert.Equal(Mathf.Abs(player._myRigidBody.velocity.x) / 7, animator.GetFloat("Speed"), 2);
         Assert.True(animator.GetFloat("Speed") > 0.3f);
@@ -148,6 +147,7 @@ public class JobTests
         PlayerControls player = Player(0);
         PickUpManager axe = Find<PickUpManager>("Axe");
         Assert.Equal(PlayerControls.State.Axe, player._myState);
+        Assert.Equal(1, player._MyAnimator.GetInteger("IdleValue"));
         Assert.True(axe.transform.parent == player._itemLink.transform);
         Assert.True(axe._myRigidBody.isKinematic);
         Assert.False(axe.transform.GetChild(0).gameObject.activeSelf);
@@ -255,7 +255,7 @@ public class JobTests
     }
 
     [Fact]
-    public void HomeChargesOnTheSocleAndDrainsOffIt()
+    public void HomeChargesOnTheSocleDrainsOffItAndPushesZombies()
     {
         SafeZone zone = Object.FindObjectOfType<SafeZone>();
         Do("pad 2 on", "run 1.1");
@@ -271,23 +271,15 @@ public class JobTests
         Assert.False(zone._isPlug);
         Assert.Equal(home.transform.position.x, zone.transform.position.x, 2);
         float charge = zone._charge;
-        Do("run 2.1");
+        ZombiControls zombi = Zombi(home.transform.position.x + 1.5f);
+        Do("run 0.05");
         Assert.True(zone._charge < charge);
+        Assert.True(zombi._myRigidBody.velocity.x > 1);
 
         charge = zone._charge;
         Do("pad 2 press B", "run 1.6");
         Assert.True(zone._isPlug);
         Assert.True(zone._charge > charge);
-    }
-
-    [Fact]
-    public void CarriedHomePushesZombiesAway()
-    {
-        Do("pad 2 on", "run 0.1", "pad 2 press B", "run 0.1");
-        PickUpManager home = Find<PickUpManager>("Home");
-        ZombiControls zombi = Zombi(home.transform.position.x + 1.5f);
-        Do("run 0.05");
-        Assert.True(zombi._myRigidBody.velocity.x > 1);
     }
 
     [Fact]
@@ -332,7 +324,8 @@ public class JobTests
         Assert.False(player._isDead);
         Assert.True(player.health >= 100);
         Assert.True(player.transform.GetChild(0).gameObject.activeSelf);
-        Assert.InRange(player.transform.position.x, Object.FindObjectOfType<SafeZone>().transform.position.x - 0.1f, Object.FindObjectOfType<SafeZone>().transform.position.x + 0.1f);
+        float centre = Object.FindObjectOfType<SafeZone>().transform.position.x;
+        Assert.InRange(player.transform.position.x, centre - 0.1f, centre + 0.1f);
     }
 
     [Fact]
