@@ -63,9 +63,12 @@ namespace UnityEngine
             return Engine.Clone(original, parent);
         }
 
+        /// <summary>
+        /// The scripts destroy whole GameObjects only.
+        /// </summary>
         public static void Destroy(Object obj)
         {
-            Engine.doomed.Add(obj as GameObject ?? ((Component)obj).gameObject);
+            Engine.doomed.Add((GameObject)obj);
         }
 
         public static T FindObjectOfType<T>() where T : Object
