@@ -74,6 +74,10 @@ public class PickUpManager : MonoBehaviour
                                 // charge.
                                 FindObjectOfType<SafeZone>().StartCoroutine("Consume");
                             }
+                            else if (_itemType == ItemType.DeadPlayer)
+                            {
+                                coll.GetComponent<PlayerControls>()._myState = PlayerControls.State.DeadPlayer;
+                            }
                              // Parenting to the hand link makes the item follow the player; the
                              // rigidbody goes kinematic so physics does not pull it away.
                              this.transform.parent = coll.GetComponent<PlayerControls>()._itemLink.transform;

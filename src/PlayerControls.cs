@@ -144,6 +144,10 @@ public class PlayerControls : MonoBehaviour
 				}
                                 
 			}
+			else
+			{
+				_isGounded = false;
+			}
         }
         else
         {
@@ -167,9 +171,9 @@ public class PlayerControls : MonoBehaviour
             _healthBar.transform.parent.gameObject.SetActive(true);
         }
 
+        _healthBar.fillAmount = health / _maxHealth;
         if (!_isDead)
         {
-            _healthBar.fillAmount = health / _maxHealth;
             _myControllerAxis = new Vector2(GamePad.GetState(_myPlayerIndex).ThumbSticks.Left.X, GamePad.GetState(_myPlayerIndex).ThumbSticks.Left.Y);
 
 

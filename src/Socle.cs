@@ -40,11 +40,11 @@ public class Socle : MonoBehaviour
 
 	private void OnCollisionExit2D(Collision2D collision)
 	{
-        // This assigns _isLoading as well as testing it: the exit counts only for the home item
-        // itself, not for a player.
-        if (_isLoading = collision.transform.GetComponent<PlayerControls>() == null && collision.transform.GetComponent<PickUpManager>() != null && collision.transform.GetComponent<PickUpManager>()._itemType == PickUpManager.ItemType.Home)
+        // The exit counts only for the home item itself, not for a player.
+        if (collision.transform.GetComponent<PlayerControls>() == null && collision.transform.GetComponent<PickUpManager>() != null && collision.transform.GetComponent<PickUpManager>()._itemType == PickUpManager.ItemType.Home)
         {
             Debug.Log("NOT LOADING");
+            _isLoading = false;
             FindObjectOfType<SafeZone>()._isPlug = false;
             FindObjectOfType<SafeZone>().StartCoroutine("Consume");
         }

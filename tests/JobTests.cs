@@ -167,6 +167,12 @@ public class JobTests
         Assert.False(axe._pickable);
         Do("pad 1 release B", "run 0.1");
         Assert.True(axe._pickable);
+
+        // An item of the dead player's type is held as such, so it can be dropped too.
+        axe._itemType = PickUpManager.ItemType.DeadPlayer;
+        player.transform.position = axe.transform.position = new Vector3(-3.5f, 0);
+        Do("pad 1 stick 0 0", "pad 1 press B", "run 0.1");
+        Assert.Equal(PlayerControls.State.DeadPlayer, player._myState);
     }
 
     [Fact]
