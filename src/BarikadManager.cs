@@ -25,10 +25,10 @@ public class BarikadManager : MonoBehaviour
 
 
 	public float _HitSafeTime = 2;
-	private bool _b = true;
+	private bool _canBeHit = true;
 
 	public float _RepairSafeTime = 1;
-	private bool _r = true;
+	private bool _canRepair = true;
 
 
     // Start is called before the first frame update
@@ -95,7 +95,7 @@ public class BarikadManager : MonoBehaviour
 	/// </summary>
 	public void ZombiHit()
 	{
-		if (_b)
+		if (_canBeHit)
 		{
 			StartCoroutine("HitSafeTime");
 		}
@@ -105,9 +105,9 @@ public class BarikadManager : MonoBehaviour
 	{
 		health -= 30;	
 		_myParticulSystem.SetActive(true);
-		_b = false;
+		_canBeHit = false;
 		yield return new WaitForSeconds(_HitSafeTime);
-		_b = true;
+		_canBeHit = true;
 	}
 
 	/// <summary>
@@ -115,7 +115,7 @@ public class BarikadManager : MonoBehaviour
 	/// </summary>
 	public void Repair(float RepairValue)
 	{
-		if (_r)
+		if (_canRepair)
 		{
 			StartCoroutine("RepairRoutine", RepairValue);
 		}
@@ -128,8 +128,8 @@ public class BarikadManager : MonoBehaviour
 		{
 			_myParticulSystem.SetActive(true);
 		}
-		_r = false;
+		_canRepair = false;
 		yield return new WaitForSeconds(_RepairSafeTime);
-		_r = true;
+		_canRepair = true;
 	}
 }

@@ -57,7 +57,7 @@ public class PlayerControls : MonoBehaviour
     public bool _isDead;
 
     public float _HitSafeTime = 1;
-    private bool _b = true;
+    private bool _canBeHit = true;
 
     private Collider2D hitCollider;
     public LayerMask _layerMask;
@@ -430,7 +430,7 @@ public class PlayerControls : MonoBehaviour
 	/// </summary>
 	public void ZombiHit()
 	{
-		if (_b)
+		if (_canBeHit)
 		{
 			StartCoroutine("HitSafeTime");
 		}
@@ -439,9 +439,9 @@ public class PlayerControls : MonoBehaviour
 	IEnumerator HitSafeTime()
 	{
 		health -= 40;
-		_b = false;
+		_canBeHit = false;
 		yield return new WaitForSeconds(_HitSafeTime);
-		_b = true;
+		_canBeHit = true;
 	}
 
 	/// <summary>
