@@ -111,7 +111,6 @@ public class ZombiControls : MonoBehaviour
     {
         _myVelocity = _myRigidBody.velocity;
 
-        float _speed = Mathf.Abs(_myRigidBody.velocity.x / 7f);
         // Speed is set only when the zombie moved since the previous frame.
         if((transform.position != prevPos))
         {
