@@ -91,14 +91,14 @@ public class InputManager : MonoBehaviour
             {
                 if (!_playerIndexSet[i])
                 {
-                    var _player = Instantiate(_playersPrefab.gameObject, _gameManager._playerSpawns[i].transform.position, _gameManager._playerSpawns[i].transform.rotation);
+                    var _player = Instantiate(_playersPrefab, _gameManager._playerSpawns[i].transform.position, _gameManager._playerSpawns[i].transform.rotation);
                     // The slot number becomes the player's pad index, which indexes _state,
                     // _prevState and _colors.
                     _player.GetComponent<PlayerControls>()._myPlayerIndex = (PlayerIndex)i;
                     _player.GetComponentInChildren<SpriteRenderer>().color = _gameManager._colors[i];
                     _player.name = "Player " + (i + 1);
 
-                    _gameManager._players[i] = _player.gameObject;
+                    _gameManager._players[i] = _player;
                     _playerIndexSet[i] = true;
                 }
 

@@ -81,7 +81,7 @@ public class PickUpManager : MonoBehaviour
                              // Parenting to the hand link makes the item follow the player; the
                              // rigidbody goes kinematic so physics does not pull it away.
                              this.transform.parent = coll.GetComponent<PlayerControls>()._itemLink.transform;
-                            coll.GetComponent<PlayerControls>().child = gameObject.transform;
+                            coll.GetComponent<PlayerControls>().child = transform;
                             transform.position = coll.GetComponent<PlayerControls>()._itemLink.transform.position;
                             _myRigidBody.isKinematic = true;
                             _pickable = false;

@@ -254,7 +254,7 @@ public class PlayerControls : MonoBehaviour
         if (_myState != State.Hand && child.GetComponent<PickUpManager>()._pickable == false && child.GetComponent<PickUpManager>()._dropable == true)
         {
 
-            child.transform.GetChild(0).gameObject.SetActive(true);
+            child.GetChild(0).gameObject.SetActive(true);
             child.GetComponent<PickUpManager>()._dropable = false;
             child.GetComponent<PickUpManager>()._myRigidBody.bodyType = RigidbodyType2D.Dynamic;
 			child.GetComponent<Rigidbody2D>().velocity = _myRigidBody.velocity;
