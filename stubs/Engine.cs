@@ -93,7 +93,6 @@ namespace StandIn
             keysNext = new HashSet<KeyCode>();
             frames++;
             Time.time = frames * FrameTime;
-            Time.deltaTime = FrameTime;
             while (steps * Time.fixedDeltaTime <= Time.time + 1e-6f)
             {
                 steps++;
@@ -173,12 +172,11 @@ namespace StandIn
         /// Copies the whole object tree: each component field by field, references that point
         /// inside the original tree re-pointed at the copies, the rest kept.
         /// </summary>
-        internal static T Clone<T>(T original, Transform parent) where T : UnityEngine.Object
+        internal static GameObject Clone(GameObject original, Transform parent)
         {
-            GameObject root = original as GameObject ?? ((Component)(UnityEngine.Object)original).gameObject;
             Dictionary<UnityEngine.Object, UnityEngine.Object> copies = new Dictionary<UnityEngine.Object, UnityEngine.Object>();
-            GameObject copy = CopyTree(root, parent, copies);
-            copy.name = root.name + "(Clone)";
+            GameObject copy = CopyTree(original, parent, copies);
+            copy.name = original.name + "(Clone)";
             foreach (KeyValuePair<UnityEngine.Object, UnityEngine.Object> pair in copies)
             {
                 if (pair.Key is Component component && !(component is Transform))
@@ -193,7 +191,7 @@ namespace StandIn
                     Call(behaviour, "Awake", null);
                 }
             }
-            return (T)copies[original];
+            return copy;
         }
 
         static GameObject CopyTree(GameObject source, Transform parent, Dictionary<UnityEngine.Object, UnityEngine.Object> copies)

@@ -15,8 +15,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float mass = 1;
-        public float gravityScale = 1;
         public float drag;
         public RigidbodyType2D bodyType;
         Vector2 force;
@@ -39,7 +37,7 @@ namespace UnityEngine
             }
             if (mode == ForceMode2D.Impulse)
             {
-                velocity += force / mass;
+                velocity += force;
             }
             else
             {
@@ -49,7 +47,7 @@ namespace UnityEngine
 
         internal void Move(float dt)
         {
-            velocity += (new Vector2(0, -9.81f * gravityScale) + force / mass) * dt;
+            velocity += (new Vector2(0, -9.81f) + force) * dt;
             velocity *= 1 / (1 + drag * dt);
             force = default;
             transform.position += (Vector3)(velocity * dt);
@@ -108,7 +106,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
         public float distance;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
@@ -139,7 +136,6 @@ namespace UnityEngine
                 .Select(c => new RaycastHit2D { collider = c, distance = Meet(c, origin, way) })
                 .Where(hit => hit.distance <= distance)
                 .OrderBy(hit => hit.distance)
-                .Select(hit => { hit.point = origin + way * hit.distance; return hit; })
                 .ToArray();
         }
 

@@ -46,29 +46,28 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
-            T copy = Engine.Clone(original, null);
-            Transform root = (copy as GameObject)?.transform ?? ((Component)(Object)copy).transform;
-            root.position = position;
-            root.rotation = rotation;
+            GameObject copy = Engine.Clone(original, null);
+            copy.transform.position = position;
+            copy.transform.rotation = rotation;
             return copy;
         }
 
         /// <summary>
         /// The copy keeps the original's local position and rotation under the new parent.
         /// </summary>
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        public static GameObject Instantiate(GameObject original, Transform parent)
         {
             return Engine.Clone(original, parent);
         }
 
         /// <summary>
-        /// The scripts destroy whole GameObjects only.
+        /// The scripts copy and destroy whole GameObjects only.
         /// </summary>
-        public static void Destroy(Object obj)
+        public static void Destroy(GameObject obj)
         {
-            Engine.doomed.Add((GameObject)obj);
+            Engine.doomed.Add(obj);
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -423,7 +422,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; internal set; } = 0.02f;
     }
 
@@ -488,13 +486,9 @@ namespace UnityEngine
     public class LineRenderer : Behaviour
     {
         public Color startColor, endColor;
-        Vector3[] positions = new Vector3[2];
+        readonly Vector3[] positions = new Vector3[2];
 
-        public int positionCount
-        {
-            get => positions.Length;
-            set => Array.Resize(ref positions, value);
-        }
+        public int positionCount => positions.Length;
 
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
         public Vector3 GetPosition(int index) => positions[index];
